@@ -769,7 +769,7 @@ namespace FileEncrypt
 
             BLTFileProtector.OperationStatus status;
             bool unlocked = (!BLTFileProtector.Encryptor.IsFileEncrypted(fileInfo.FullName, out status));
-            if (status == OperationStatus.Succeeded)
+            if (status == OperationStatus.Success)
             {
                 if (unlocked)
                 {
@@ -1082,12 +1082,12 @@ namespace FileEncrypt
 						String fullPath = repositoryFile.OriginalFileFullName;
 						this.statusBar1.Text = "Processing file: " + fullPath;
 						OperationStatus status = m_fileRepository.CanPerformOperation(Operation.Lock, repositoryFile);
-						if (status == OperationStatus.Succeeded)
+						if (status == OperationStatus.Success)
 						{
 							OperationStatus encryptionResult = Encryptor.EncryptFile(fullPath,m_password);
 							switch(encryptionResult)
 							{
-								case OperationStatus.Succeeded:
+								case OperationStatus.Success:
 									item.ImageIndex = (int)ListImages.Locked;
 									ChangeItemDisplayToNormal(item);
 									break;
@@ -1103,22 +1103,22 @@ namespace FileEncrypt
 						{
 							switch(status)
 							{
-								case OperationStatus.FileMissing:
+								case OperationStatus.FileNotFound:
 									item.SubItems[(int)UIColumns.Info].Text = "File cannot be found.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									errorOccurred = true;
 									break;
-								case OperationStatus.FileLocked:
+								case OperationStatus.FileIsEncrypted:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "File is already locked.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									break;
-								case OperationStatus.Failed:
+								case OperationStatus.UnknownError:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "An Unexpected error has occurred.  File can not be locked at this time.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									break;
-								case OperationStatus.FileHidden:
+								case OperationStatus.FileIsInRepository:
 									item.SubItems[(int)UIColumns.Info].Text = "File is hidden and cannot be locked.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									errorOccurred = true;
@@ -1180,19 +1180,19 @@ namespace FileEncrypt
 						String fullPath = repositoryFile.OriginalFileFullName;
 						this.statusBar1.Text = "Processing file: " + fullPath;
 						OperationStatus status = m_fileRepository.CanPerformOperation(Operation.Hide, repositoryFile);
-						if (status == OperationStatus.Succeeded)
+						if (status == OperationStatus.Success)
 						{
 							OperationStatus encryptionResult = Encryptor.EncryptFile(fullPath,m_password);
 							switch(encryptionResult)
 							{
-								case OperationStatus.Succeeded:
+								case OperationStatus.Success:
                                 
 									FileInfo fileInfo = new FileInfo(fullPath);
 									RepositoryFile rfile = null; 
 									OperationStatus adFile = m_fileRepository.AddFile(fileInfo,out rfile);
 									switch(adFile )
 									{
-										case OperationStatus.Succeeded:
+										case OperationStatus.Success:
 											item.ImageIndex = (int)ListImages.Hidden;
 											item.Tag = rfile; 
 											ChangeItemDisplayToNormal(item);
@@ -1215,22 +1215,22 @@ namespace FileEncrypt
 						{
 							switch(status)
 							{
-								case OperationStatus.FileLocked:
+								case OperationStatus.FileIsEncrypted:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "File is locked.  It must be unlocked before it can be hidden.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									break;
-								case OperationStatus.Failed:
+								case OperationStatus.UnknownError:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "An Unexpected error has occurred.  File can not be hidden at this time.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									break;
-								case OperationStatus.FileHidden:
+								case OperationStatus.FileIsInRepository:
 									item.SubItems[(int)UIColumns.Info].Text = "A file with the same name is already hidden in the same folder.  Please rename this file and try again.";
 									item.Font =new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									errorOccurred = true;
 									break;
-								case OperationStatus.HiddenFileOnRemoveableDrive:
+								case OperationStatus.CannotHideFileOnRemoveableMedia:
 									item.SubItems[(int)UIColumns.Info].Text = "Cannot hide files on removeable media.  Please use lock/unlock instead.";
 									item.Font =new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									errorOccurred = true;
@@ -1285,17 +1285,17 @@ namespace FileEncrypt
 						String fullPath = repositoryFile.OriginalFileFullName;
 							this.statusBar1.Text = "Processing file: " + fullPath;
 						OperationStatus status = m_fileRepository.CanPerformOperation(Operation.Unlock, repositoryFile);
-						if (status == OperationStatus.Succeeded)
+						if (status == OperationStatus.Success)
 						{
 							OperationStatus encryptionResult = Encryptor.DecryptFile(fullPath,m_password);
 							switch(encryptionResult)
 							{
-								case OperationStatus.Succeeded:
+								case OperationStatus.Success:
 									//The file was decrypted succesfully
 									item.ImageIndex = (int)ListImages.Unlocked;
 									ChangeItemDisplayToNormal(item);
 									break;
-								case OperationStatus.IncorrectPassword:
+								case OperationStatus.BadPassword:
 									//Wrong Password
 									item.ImageIndex = (int)ListImages.Locked;
 									item.SubItems[(int)UIColumns.Info].Text = "Incorrect Password";
@@ -1308,18 +1308,18 @@ namespace FileEncrypt
 						{
 							switch(status)
 							{
-								case OperationStatus.FileMissing:
+								case OperationStatus.FileNotFound:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "File cannot be found.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									break;
-								case OperationStatus.FileAlreadyDecrypted:
+								case OperationStatus.FileIsNotEncrypted:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "File was not locked.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									errorOccurred = true;
 									break;
-								case OperationStatus.FileHidden:
+								case OperationStatus.FileIsInRepository:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "File is hidden and may not be unlocked.  Please select click 'Show' for this file.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
@@ -1372,15 +1372,15 @@ namespace FileEncrypt
 						String fullPath = repositoryFile.OriginalFileName;
 						this.statusBar1.Text = "Processing file: " + fullPath; 
 						OperationStatus status = m_fileRepository.CanPerformOperation(Operation.Show, repositoryFile);
-						if (status == OperationStatus.Succeeded)
+						if (status == OperationStatus.Success)
 						{
 							OperationStatus encryptionResult = Encryptor.DecryptFile(repositoryFile.HiddenFileName,m_password);
 							switch(encryptionResult)
 							{
-								case OperationStatus.Succeeded:
+								case OperationStatus.Success:
 									//The file was decrypted succesfully
 									OperationStatus restoreResult = m_fileRepository.RestoreFile(repositoryFile);
-									if (restoreResult== OperationStatus.Succeeded)
+									if (restoreResult== OperationStatus.Success)
 									{
 										//Restore was succesful
 										item.ImageIndex = (int)ListImages.Unlocked;
@@ -1388,7 +1388,7 @@ namespace FileEncrypt
 										
 									}
 									break;
-								case OperationStatus.IncorrectPassword:
+								case OperationStatus.BadPassword:
 									//Wrong Password
 									item.SubItems[(int)UIColumns.Info].Text = "Incorrect Password";
 									item.Font = new System.Drawing.Font(item.Font, System.Drawing.FontStyle.Bold | item.Font.Style );
@@ -1400,12 +1400,12 @@ namespace FileEncrypt
 						{
 							switch(status)
 							{
-								case OperationStatus.FileAlreadyExists:
+								case OperationStatus.FileAlreadExists:
 									item.SubItems[(int)UIColumns.Info].Text = "Another file with the same name exists.  Please rename or delete it and try again.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
 									errorOccurred = true;
 									break;
-								case OperationStatus.FileNotHidden:
+								case OperationStatus.FileIsNotInRepository:
 									item.ImageIndex = (int)ListImages.Unknown;
 									item.SubItems[(int)UIColumns.Info].Text = "File is not hidden.";
 									item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
@@ -1730,7 +1730,7 @@ namespace FileEncrypt
 						case Operation.Show:
 							this.PerformShowFiles();
 							break;
-						case Operation.ShowHidden:
+						case Operation.ViewHiddenFiles:
 							this.DiplayHiddenFiles();
 							break;
                         case Operation.ChangeAdminPassword:
@@ -1751,7 +1751,7 @@ namespace FileEncrypt
                         case Operation.Show:
                             adminOp = "show hidden files.";
                             break;
-						case Operation.ShowHidden:
+						case Operation.ViewHiddenFiles:
 							adminOp = "view hidden files.";
 							break;
                         case Operation.ChangeAdminPassword:
@@ -1776,7 +1776,7 @@ namespace FileEncrypt
                                 case Operation.Show:
                                     this.PerformShowFiles();
                                     break;
-                                case Operation.ShowHidden:
+                                case Operation.ViewHiddenFiles:
                                     this.DiplayHiddenFiles();
                                     break;
                                 case Operation.ChangeAdminPassword:
@@ -1799,7 +1799,7 @@ namespace FileEncrypt
 
         private void menuItem9_Click(object sender, System.EventArgs e)
 		{
-            this.PerformAdminOperation(Operation.ShowHidden); 
+            this.PerformAdminOperation(Operation.ViewHiddenFiles); 
 		}
 
         private void PromptUserToSetupAdmin()
@@ -1908,7 +1908,7 @@ namespace FileEncrypt
         {
             string adminPassword ="";
             AuthenticationStatus result = m_administrator.GetPassword(ref adminPassword); 
-            if (result == AuthenticationStatus.Succeeded)
+            if (result == AuthenticationStatus.Ok)
             {
                 this.txtPassword1.Text = adminPassword;
                 this.txtPassword2.Text = adminPassword;
@@ -2057,7 +2057,7 @@ namespace FileEncrypt
 			string msg = "";
 			switch (fileStatus)
 			{
-				case BLTFileProtector.FileStatus.FileShown:
+				case BLTFileProtector.FileStatus.Unlocked:
 					//open file
 					try
 					{
@@ -2069,20 +2069,20 @@ namespace FileEncrypt
 						System.Windows.Forms.MessageBox.Show(msg,"Advanced File Vault");
 					}
 					break;
-				case BLTFileProtector.FileStatus.FileLocked:
+				case BLTFileProtector.FileStatus.Locked:
 					//display message
 					msg = "The file: " + fi.Name + " is locked and cannot be opened." + Environment.NewLine
 						+ "Please unlock file and try again.";
 					System.Windows.Forms.MessageBox.Show(msg,"Advanced File Vault");
 					break;
-				case BLTFileProtector.FileStatus.FileHidden:
+				case BLTFileProtector.FileStatus.Hidden:
 					//display message
 					msg = "The file: " + fi.Name + " is hidden and cannot be opened." + Environment.NewLine
 						+ "Please show this file by selecting 'Show' and try again."; 
 					System.Windows.Forms.MessageBox.Show(msg,"Advanced File Vault");
 
 					break;
-				case BLTFileProtector.FileStatus.FileLocationChange:
+				case BLTFileProtector.FileStatus.NotFound:
 					//display message
 					msg = "The file: " + fi.Name + " has been moved from its original location, and cannot be opened."  + Environment.NewLine
 						+ "Please locate this file and try again.";
