@@ -136,7 +136,7 @@ namespace BLTFileProtector
 
             return authenticationStatus;
         }
-		private string GetPersistenceFileName()
+		public string GetPersistenceFileName()
 		{
 			return m_persistencePath + "\\" + m_pFile;
 		}
