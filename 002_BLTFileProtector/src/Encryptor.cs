@@ -272,13 +272,9 @@ namespace BLTFileProtector
 
 				return operationStatus;
 			}
-			catch (System.Security.Cryptography.CryptographicException e)
+			catch (System.Security.Cryptography.CryptographicException)
 			{
-                string str = e.Message;
-                if(str == "PKCS7 padding is invalid and cannot be removed.")
-				{
-					operationStatus = OperationStatus.BadPassword;
-				}
+				operationStatus = OperationStatus.BadPassword;
 
 				return operationStatus;
 			}
