@@ -23,8 +23,8 @@ namespace Security.Tests
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "vault-" + Guid.NewGuid().ToString("N"));
 		private readonly string m_passwordFile = new Administrator(new DirectoryInfo(BinFolder)).GetPersistenceFileName();
 		private readonly byte[] m_passwordBytes;
-		private readonly List<KeyValuePair<RegistryKey, string>> m_keys = new List<KeyValuePair<RegistryKey, string>>();
-		private readonly List<Dictionary<string, Dictionary<string, object>>> m_saved = new List<Dictionary<string, Dictionary<string, object>>>();
+		// Each saved key: its root, its path, and the values of it and its subkeys by subpath.
+		private readonly List<Tuple<RegistryKey, string, Dictionary<string, Dictionary<string, object>>>> m_saved = new List<Tuple<RegistryKey, string, Dictionary<string, Dictionary<string, object>>>>();
 		private readonly List<Form> m_forms = new List<Form>();
 
 		private Session(bool adminSetUp)
@@ -49,32 +49,6 @@ namespace Security.Tests
 		// the program, and passes on what it throws.
 		public static void Run(bool adminSetUp, Action<Session> body)
 		{
-			for (int attempt = 1; ; attempt++)
-			{
-				Exception failure = RunOnce(adminSetUp, body);
-				// Mono's WinForms is not thread-safe, and Form1 touches its controls from its own
-				// threads: a failure thrown inside Mono's WinForms is a race there, so try again.
-				if (failure != null && attempt < 3 && ThrownInWinForms(failure))
-				{
-					continue;
-				}
-				if (failure != null)
-				{
-					System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
-				}
-				return;
-			}
-		}
-
-		private static bool ThrownInWinForms(Exception failure)
-		{
-			System.Diagnostics.StackFrame frame = new System.Diagnostics.StackTrace(failure).GetFrames()
-				.FirstOrDefault(f => f.GetMethod().DeclaringType.Assembly != typeof(object).Assembly);
-			return frame != null && frame.GetMethod().DeclaringType.Assembly == typeof(Form).Assembly;
-		}
-
-		private static Exception RunOnce(bool adminSetUp, Action<Session> body)
-		{
 			Exception failure = null;
 			ManualResetEvent done = new ManualResetEvent(false);
 			s_work.Add(delegate
@@ -93,7 +67,10 @@ namespace Security.Tests
 				done.Set();
 			});
 			done.WaitOne();
-			return failure;
+			if (failure != null)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+			}
 		}
 
 		private static readonly System.Collections.Concurrent.BlockingCollection<Action> s_work = StartUiThread();
@@ -151,8 +128,7 @@ namespace Security.Tests
 		{
 			Dictionary<string, Dictionary<string, object>> saved = new Dictionary<string, Dictionary<string, object>>();
 			Read(root, path, "", saved);
-			m_keys.Add(new KeyValuePair<RegistryKey, string>(root, path));
-			m_saved.Add(saved);
+			m_saved.Add(Tuple.Create(root, path, saved));
 		}
 
 		private static void Read(RegistryKey root, string path, string sub, Dictionary<string, Dictionary<string, object>> saved)
@@ -191,12 +167,12 @@ namespace Security.Tests
 				form.Dispose();
 			}
 			SettingsUtil.RemoveAdminInfo();
-			for (int i = 0; i < m_keys.Count; i++)
+			foreach (Tuple<RegistryKey, string, Dictionary<string, Dictionary<string, object>>> saved in m_saved)
 			{
-				m_keys[i].Key.DeleteSubKeyTree(m_keys[i].Value, false);
-				foreach (KeyValuePair<string, Dictionary<string, object>> key in m_saved[i])
+				saved.Item1.DeleteSubKeyTree(saved.Item2, false);
+				foreach (KeyValuePair<string, Dictionary<string, object>> key in saved.Item3)
 				{
-					using (RegistryKey created = m_keys[i].Key.CreateSubKey(m_keys[i].Value + key.Key))
+					using (RegistryKey created = saved.Item1.CreateSubKey(saved.Item2 + key.Key))
 					{
 						foreach (KeyValuePair<string, object> value in key.Value)
 						{
