@@ -43,6 +43,7 @@ namespace Security.Tests
 				Assert.Equal(2, Ui.Find<ListView>(folderForm, "listView1").Items.Count);
 				Assert.Equal((int)Form1.ListImages.Unlocked, Ui.Item(folderForm, "top.txt").ImageIndex);
 				Assert.Equal((int)Form1.ListImages.Locked, Ui.Item(folderForm, "deeper.txt").ImageIndex);
+				Assert.True((File.GetAttributes(locked) & FileAttributes.ReadOnly) != 0);
 
 				Form1 fileForm = session.Open("1", plain);
 				Assert.Single(Ui.Find<ListView>(fileForm, "listView1").Items);
@@ -114,6 +115,7 @@ namespace Security.Tests
 				Dialogs.Expect(Dialogs.Press("OK"));
 				Ui.Toolbar(form, "cmdUnlock");
 				Assert.Equal("Incorrect Password", Ui.Item(form, "small.txt").SubItems[2].Text);
+				Assert.True((File.GetAttributes(locked) & FileAttributes.ReadOnly) != 0);
 				Assert.Equal("File was not locked.", Ui.Item(form, "plain.txt").SubItems[2].Text);
 				Assert.True(Ui.IsLocked(locked));
 

@@ -27,6 +27,11 @@ namespace BLTFileProtector
 		public static OperationStatus EncryptFile(string fileToEncrypt, string password)
 		{
 			OperationStatus operationStatus = OperationStatus.UnknownError;
+			//the temp file, its streams and the file's properties, put back when encrypting fails
+			string tempSave = null;
+			FileStream fsCrypt = null;
+			FileStream fsIn = null;
+			FileInformation fi = new FileInformation();
 			try
 			{
 				if (Encryptor.IsFileInUse(fileToEncrypt))
@@ -34,7 +39,7 @@ namespace BLTFileProtector
 					operationStatus = OperationStatus.FileInUse;
 					return operationStatus;
 				}
-				FileInformation fi = DumpFileProperties(fileToEncrypt);
+				fi = DumpFileProperties(fileToEncrypt);
 				String fileFlag;
                 System.IO.FileInfo fileInfo;
 				if ((System.IO.File.GetAttributes(fileToEncrypt) &
@@ -71,9 +76,9 @@ namespace BLTFileProtector
 				UnicodeEncoding ue = new UnicodeEncoding();
 				byte[] key = ue.GetBytes(password);
 
-				//create the file streams
-				string tempSave = System.IO.Path.GetTempPath() + System.Guid.NewGuid().ToString() + ".tmp";
-				FileStream fsCrypt = new FileStream(tempSave, FileMode.Create);
+				//create the file streams; the temp file lies beside the original, so that it is whole before the original goes
+				tempSave = fileToEncrypt + "." + System.Guid.NewGuid().ToString() + ".tmp";
+				fsCrypt = new FileStream(tempSave, FileMode.Create);
 
 				//write the file flag to the start of the file
 				byte[] normalFlagBytes = Encoding.ASCII.GetBytes(fileFlag);
@@ -91,7 +96,7 @@ namespace BLTFileProtector
 
 
 				//read the file
-				FileStream fsIn = new FileStream(fileToEncrypt, FileMode.Open);
+				fsIn = new FileStream(fileToEncrypt, FileMode.Open);
 
 				//add the additional flag to the file
 				byte[] flagToEncrypt = Encoding.ASCII.GetBytes(m_flagToEncrypt);
@@ -114,8 +119,7 @@ namespace BLTFileProtector
 				System.IO.File.Delete(fileToEncrypt);
 
 				//move the encrypted file to the original location
-				System.IO.File.Copy(tempSave, fileToEncrypt);
-				System.IO.File.Delete(tempSave);
+				System.IO.File.Move(tempSave, fileToEncrypt);
 
 				SetFileProperties(fileToEncrypt, fi);
 
@@ -128,6 +132,24 @@ namespace BLTFileProtector
 			{
 				exc.ToString();
 
+				//close the streams; while the original is still in place, drop the temp file and put back its attributes
+				try
+				{
+					if (fsIn != null)
+						fsIn.Close();
+					if (fsCrypt != null)
+						fsCrypt.Close();
+				}
+				catch (System.IO.IOException)
+				{
+					//a temp file that could not be written in full is closed all the same
+				}
+				if (System.IO.File.Exists(fileToEncrypt))
+				{
+					if (tempSave != null)
+						System.IO.File.Delete(tempSave);
+					System.IO.File.SetAttributes(fileToEncrypt, fi.FileAtts);
+				}
 				return operationStatus;
 
 			}
@@ -155,10 +177,14 @@ namespace BLTFileProtector
 			//set the default readonly flag to false
 			bool isFileReadOnly = false;
 
+			//the temp file and the file's properties, put back when the file is not decrypted
+			string tempSave = null;
+			FileInformation fi = new FileInformation();
+
 
 			try
 			{
-				FileInformation fi = DumpFileProperties(fileToDecrypt);
+				fi = DumpFileProperties(fileToDecrypt);
 
 				String fileFlag = GetFlagFromFile(fileToDecrypt, out operationStatus);
 				if (fileFlag == m_readOnlylFlag)
@@ -166,8 +192,7 @@ namespace BLTFileProtector
 					isFileReadOnly = true;
 				}
 
-				System.IO.File.SetAttributes(fileToDecrypt,
-					System.IO.File.GetAttributes(fileToDecrypt) | System.IO.FileAttributes.Normal);
+				System.IO.File.SetAttributes(fileToDecrypt, System.IO.FileAttributes.Normal);
 
 				//Ensure length of key is eight characters
 				if (password.Length > 8)
@@ -202,8 +227,8 @@ namespace BLTFileProtector
 					RMCrypto.CreateDecryptor(key, key),
 					CryptoStreamMode.Read);
 
-				//create the output file
-				string tempSave = System.IO.Path.GetTempPath() + System.Guid.NewGuid().ToString() + ".tmp";
+				//create the output file beside the encrypted one
+				tempSave = fileToDecrypt + "." + System.Guid.NewGuid().ToString() + ".tmp";
 				fsOut = new FileStream(tempSave, FileMode.Create);
 
 
@@ -245,7 +270,7 @@ namespace BLTFileProtector
 					//lets delete the original file, and move our
 					//decrypted temp file to the original location
 					System.IO.File.Delete(fileToDecrypt);
-					System.IO.File.Copy(tempSave, fileToDecrypt);
+					System.IO.File.Move(tempSave, fileToDecrypt);
 				}
 
 				System.IO.File.Delete(tempSave);
@@ -282,16 +307,32 @@ namespace BLTFileProtector
 			{
 				exc.ToString();
 
+				//the status read with the file flag does not tell of this failure
+				operationStatus = OperationStatus.UnknownError;
                 return operationStatus;
 			}
 			finally
 			{
 				if (!isFileStreamClosed)
 				{
-					if (fsOut != null)
-						fsOut.Close();
-					if (fsIn != null)
-						fsIn.Close();
+					try
+					{
+						if (fsIn != null)
+							fsIn.Close();
+						if (fsOut != null)
+							fsOut.Close();
+					}
+					catch (System.IO.IOException)
+					{
+						//a temp file that could not be written in full is closed all the same
+					}
+				}
+				//not decrypted: while the original is still in place, drop the temp file and put back its attributes
+				if (operationStatus != OperationStatus.Success && System.IO.File.Exists(fileToDecrypt))
+				{
+					if (tempSave != null)
+						System.IO.File.Delete(tempSave);
+					System.IO.File.SetAttributes(fileToDecrypt, fi.FileAtts);
 				}
 
 				fsOut = null;
@@ -327,6 +368,7 @@ namespace BLTFileProtector
 				FileStream fs = new FileStream(fileIn, FileMode.Open);
 				fs.Read(normalFlagBytes, 0, 26 + 12);
 				fs.Close();
+				System.IO.File.SetAttributes(fileIn, fi.FileAtts);
 				fileFlag = Encoding.ASCII.GetString(normalFlagBytes);
 				operationStatus = OperationStatus.Success;
 			}
