@@ -134,7 +134,7 @@ namespace Security.Tests
 		{
 			Session.Run(true, session =>
 			{
-				string file = session.NewFile("secret.txt");
+				string file = session.NewFile("café.txt");
 				Form1 form = session.Open();
 				Dialogs.Expect(Dialogs.Press("Yes"), Dialogs.Fill("cmdOK", "txtPassword", Session.Password), Dialogs.Press("OK"));
 				Ui.Menu(form, "View", "Hidden Files");
@@ -144,18 +144,18 @@ namespace Security.Tests
 				Ui.Passwords(form, "pw", "pw");
 				Ui.Toolbar(form, "cmdHide");
 				Assert.False(File.Exists(file));
-				Assert.Equal((int)Form1.ListImages.Hidden, Ui.Item(form, "secret.txt").ImageIndex);
+				Assert.Equal((int)Form1.ListImages.Hidden, Ui.Item(form, "café.txt").ImageIndex);
 				form.Close();
 
 				form = session.Open();
 				Dialogs.Expect(Dialogs.Press("Yes"), Dialogs.Fill("cmdOK", "txtPassword", Session.Password));
 				Ui.Menu(form, "View", "Hidden Files");
-				Assert.Equal(file, ((RepositoryFile)Ui.Item(form, "secret.txt").Tag).OriginalFileFullName);
+				Assert.Equal(file, ((RepositoryFile)Ui.Item(form, "café.txt").Tag).OriginalFileFullName);
 
 				Ui.Passwords(form, "pw", "pw");
 				Ui.Toolbar(form, "cmdUnhide");
 				Assert.Equal("gamma\n", File.ReadAllText(file));
-				Assert.Equal((int)Form1.ListImages.Unlocked, Ui.Item(form, "secret.txt").ImageIndex);
+				Assert.Equal((int)Form1.ListImages.Unlocked, Ui.Item(form, "café.txt").ImageIndex);
 				Assert.Empty(new FileRepository().ListFilesInRepository());
 			});
 		}

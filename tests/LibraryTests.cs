@@ -22,7 +22,10 @@ namespace Security.Tests
 				RepositoryFile locked = new RepositoryFile(new FileInfo(lockedPath), true);
 				string hiddenPath = session.NewFile("hidden.txt");
 				RepositoryFile hidden;
-				repository.AddFile(new FileInfo(hiddenPath), out hidden);
+				Assert.Equal(OperationStatus.Success, repository.AddFile(new FileInfo(hiddenPath), out hidden));
+				RepositoryFile notHidden;
+				Assert.Equal(OperationStatus.UnknownError, repository.AddFile(new FileInfo(Path.Combine(session.Folder, "gone.txt")), out notHidden));
+				Assert.False(repository.IsFileInRepository(notHidden));
 
 				Assert.Equal(OperationStatus.Success, repository.CanPerformOperation(Operation.Lock, plain));
 				Assert.Equal(OperationStatus.FileNotFound, repository.CanPerformOperation(Operation.Lock, missing));

@@ -98,13 +98,15 @@ namespace BLTFileProtector
 			//	Create temporary repositoryFile object	
 			RepositoryFile newRepositoryFile = new RepositoryFile(fileInfo, true);
 
-			newRepositoryFile.MoveFileToRepository();
-			OperationStatus operationStatus = OperationStatus.Success;
+			OperationStatus operationStatus = newRepositoryFile.MoveFileToRepository();
 
 			//	After the file has been added to the repository, we need to be able to retrieve it
 			//	later, so we add it to the cache
 			repositoryFile = newRepositoryFile;
-			this.m_files.Add(newRepositoryFile.Key, newRepositoryFile);
+			if (operationStatus == OperationStatus.Success)
+			{
+				this.m_files.Add(newRepositoryFile.Key, newRepositoryFile);
+			}
 
 			//	Return status
 			return operationStatus;

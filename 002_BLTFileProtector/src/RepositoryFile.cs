@@ -115,7 +115,7 @@ namespace BLTFileProtector
 				this.HiddenFileName = this.GetUniqueHiddenFileName();
 
 				// Write info to XML xfile
-				XmlTextWriter xr = new XmlTextWriter(this.MetaFileName, System.Text.Encoding.ASCII);
+				XmlTextWriter xr = new XmlTextWriter(this.MetaFileName, System.Text.Encoding.UTF8);
 
 				xr.WriteStartDocument();
 				xr.WriteStartElement("RepositoryFile");
@@ -132,16 +132,21 @@ namespace BLTFileProtector
 				xr.WriteEndElement();
 				xr.WriteEndElement();
 				xr.WriteEndDocument();
+				xr.Flush();
+				xr.Close();
 
 				System.IO.File.Move(this.OriginalFileFullName, HiddenFileName);
 
-				xr.Flush();
-				xr.Close();
 				operationStatus = Encryptor.EncryptFile(this.MetaFileName, MPW);
 			} 
-			finally
+			catch (Exception)
 			{	// It was an unknown error, because we had broken some permission or file usage rule with out .NET filenames !
 				operationStatus = OperationStatus.UnknownError;
+				// The file was not moved: its metadata file must not list it as hidden
+				if (this.MetaFileName != null && !System.IO.File.Exists(this.HiddenFileName))
+				{
+					System.IO.File.Delete(this.MetaFileName);
+				}
 			}
 			return operationStatus;
 		}
