@@ -50,9 +50,9 @@ namespace BLTFileProtector
 			if (password.Length < 9)
 			{
 				authenticationStatus = WritePasswordInitialPassword(password);
-				if (authenticationStatus == AuthenticationStatus.Ok)
+				if (authenticationStatus == AuthenticationStatus.Ok && !SetAdminInfo("HasBeenSet", "1"))
 				{
-					SetAdminInfo("HasBeenSet", "1");
+					authenticationStatus = AuthenticationStatus.UnknownError;
 				}
 			}
 			else
@@ -226,8 +226,8 @@ namespace BLTFileProtector
 			return AuthenticationStatus.Ok;
 		}
 
-		//value = "1" or "0"
-		public static void SetAdminInfo(string preferenceName, string val)
+		//value = "1" or "0"; false when it could not be written
+		public static bool SetAdminInfo(string preferenceName, string val)
 		{
 			try
 			{
@@ -250,7 +250,9 @@ namespace BLTFileProtector
 			}
 			catch (Exception)
 			{
+				return false;
 			}
+			return true;
 		}
 		public static string GetAdminInfo(string userPreference)
 		{
@@ -260,6 +262,7 @@ namespace BLTFileProtector
 			{
 				localRegistry = localRegistry.OpenSubKey("SOFTWARE\\Microsoft\\TS6A");
 				retValue = (string)localRegistry.GetValue(userPreference, "");
+				localRegistry.Close();
 			}
 			catch
 			{
