@@ -77,6 +77,8 @@ namespace Security.Tests
 
 		private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
 		{
+			// The program touches its controls on their own thread only: any other thread fails.
+			Control.CheckForIllegalCrossThreadCalls = true;
 			System.Collections.Concurrent.BlockingCollection<Action> work = new System.Collections.Concurrent.BlockingCollection<Action>();
 			Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
 			thread.IsBackground = true;
@@ -107,7 +109,7 @@ namespace Security.Tests
 			}
 			m_forms.Add(form);
 			form.Show();
-			// Form1_Load's thread lists the start-up files: wait until it has been done for a while.
+			// Form1_Load lists the start-up files once the window is up: wait until it has been done for a while.
 			DateTime since = DateTime.Now;
 			int count = -1;
 			Ui.Wait(() =>
@@ -258,8 +260,8 @@ namespace Security.Tests
 			}
 		}
 
-		// Runs on a thread of its own, so that the program's threads are not raced by a second
-		// one pumping messages; each step runs on the thread of the dialog it answers.
+		// Runs on a thread of its own, as the UI thread is inside the program's work or a modal
+		// loop when a dialog opens; each step runs on the thread of the dialog it answers.
 		private static void Tick(object state)
 		{
 			lock (s_steps)
@@ -329,6 +331,7 @@ namespace Security.Tests
 			{
 				Assert.True(DateTime.Now < end, "timed out; dialogs: " + Dialogs.State);
 				Thread.Sleep(10);
+				Application.DoEvents();
 			}
 		}
 

@@ -892,8 +892,8 @@ namespace FileEncrypt
 
             GetAppMode();
 
-			System.Threading.Thread t = new Thread(new ThreadStart(InitializeUI));
-			t.Start();
+			//list the start-up file or folder once the window is up, on the window's own thread
+			this.BeginInvoke(new MethodInvoker(InitializeUI));
 		}
 
         private void InitializeAdmin()
@@ -1128,6 +1128,7 @@ namespace FileEncrypt
 						this.statusBar1.Text = "";
 					}
 					this.smoothProgressBar1.Value = this.smoothProgressBar1.Value + 1;
+					System.Windows.Forms.Application.DoEvents();
 				}
 				this.smoothProgressBar1.Value = 0;
 				this.smoothProgressBar1.Visible = false;
@@ -1241,6 +1242,7 @@ namespace FileEncrypt
 					this.statusBar1.Text = "";
 					this.listView1.Refresh();
 					this.smoothProgressBar1.Value = this.smoothProgressBar1.Value + 1;
+					System.Windows.Forms.Application.DoEvents();
 				}
 				this.smoothProgressBar1.Value = 0;
 				this.smoothProgressBar1.Visible = false;
@@ -1330,6 +1332,7 @@ namespace FileEncrypt
 						this.listView1.Refresh();
 					}
 					this.smoothProgressBar1.Value = this.smoothProgressBar1.Value + 1;
+					System.Windows.Forms.Application.DoEvents();
 				}
 				this.smoothProgressBar1.Value = 0;
 				this.smoothProgressBar1.Visible = false;
@@ -1416,6 +1419,7 @@ namespace FileEncrypt
 						this.listView1.Refresh();
 					}
 					this.smoothProgressBar1.Value = this.smoothProgressBar1.Value + 1;
+					System.Windows.Forms.Application.DoEvents();
 				}
 				this.smoothProgressBar1.Value = 0;
 				this.smoothProgressBar1.Visible = false;
@@ -1469,8 +1473,7 @@ namespace FileEncrypt
 		{
 			if (GetPassword())
 			{
-				System.Threading.Thread hideThread = new Thread(new ThreadStart(EncryptAndHideFiles));
-				hideThread.Start();
+				this.EncryptAndHideFiles();
 			}
 		}
 
@@ -1478,8 +1481,7 @@ namespace FileEncrypt
 		{
 			if (GetPassword())
 			{
-				System.Threading.Thread showThread = new Thread(new ThreadStart(DecryptAndShowFiles));
-				showThread.Start();
+				this.DecryptAndShowFiles();
 			}
 		}
 
@@ -1491,15 +1493,13 @@ namespace FileEncrypt
 				case Buttons.Lock:
 					if (GetPassword())
 					{
-						System.Threading.Thread t = new Thread(new ThreadStart(EncryptFiles));
-						t.Start();
+						this.EncryptFiles();
 					} 
 					break;
 				case Buttons.Unlock:
 					if (GetPassword())
 					{
-						System.Threading.Thread t = new Thread(new ThreadStart(DecryptFiles));
-						t.Start();
+						this.DecryptFiles();
 					}
 					break;
 				case Buttons.Hide:
