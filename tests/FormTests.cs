@@ -97,6 +97,10 @@ namespace Security.Tests
 
 				Ui.Menu(form, "File", "Clear List");
 				Assert.Empty(list.Items);
+
+				DragEventArgs text = new DragEventArgs(new DataObject(DataFormats.Text, "words"), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+				Ui.Call(form, "listView1_DragEnter", list, text);
+				Assert.Equal(DragDropEffects.None, text.Effect);
 			});
 		}
 
@@ -161,7 +165,7 @@ namespace Security.Tests
 		}
 
 		[Fact]
-		public void SelectUnselectAllAndColumnClickFlipsSortOrder()
+		public void SelectUnselectAllColumnClickAndStopAction()
 		{
 			Session.Run(true, session =>
 			{
@@ -178,6 +182,18 @@ namespace Security.Tests
 				Assert.Equal(SortOrder.Descending, list.Sorting);
 				Ui.Call(form, "listView1_ColumnClick", list, new ColumnClickEventArgs(1));
 				Assert.Equal(SortOrder.Ascending, list.Sorting);
+
+				// Stop Action, pressed while a dropped folder's first file is listed: its subfolder is not listed.
+				session.NewFile(Path.Combine("folder", "c.txt"));
+				session.NewFile(Path.Combine("folder", "inner", "d.txt"));
+				ToolBar toolBar = Ui.Find<ToolBar>(form, "toolBar1");
+				ToolBarButton stop = toolBar.Buttons.Cast<ToolBarButton>().First(b => b.Name == "cmdStop");
+				form.BeginInvoke((MethodInvoker)(() => Ui.Call(form, "toolBar1_ButtonClick", toolBar, new ToolBarButtonClickEventArgs(stop))));
+				Ui.Drop(form, Path.Combine(session.Folder, "folder"));
+				Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "c.txt");
+				Assert.DoesNotContain(list.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "d.txt");
+				Assert.True(toolBar.Buttons[0].Enabled);
+				Assert.False(Ui.Find<Control>(form, "smoothProgressBar1").Visible);
 			});
 		}
 

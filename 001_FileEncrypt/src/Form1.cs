@@ -744,7 +744,7 @@ namespace FileEncrypt
 					}
 					else
 					{
-						return;
+						break;
 					}
 				}
 				this.smoothProgressBar1.Value = 0;
@@ -759,6 +759,7 @@ namespace FileEncrypt
             if (!fileInfo.Exists)
             {
                 System.Windows.Forms.MessageBox.Show("File:" + fileInfo.FullName + " does not exist.");
+                return;
             }
             System.Windows.Forms.ListViewItem lvItem = this.CreateListViewItemFromFileInfo(fileInfo);
 
@@ -1390,6 +1391,12 @@ namespace FileEncrypt
 										ChangeItemDisplayToNormal(item);
 										
 									}
+									else
+									{
+										item.SubItems[(int)UIColumns.Info].Text = "File could not be put back in its folder.";
+										item.Font = new System.Drawing.Font(item.Font,System.Drawing.FontStyle.Bold | item.Font.Style );
+										errorOccurred = true;
+									}
 									break;
 								case OperationStatus.BadPassword:
 									//Wrong Password
@@ -1556,13 +1563,13 @@ namespace FileEncrypt
 
 		private void listView1_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			if (e.Data.GetDataPresent(System.Windows.Forms.DataFormats.Text)) 
+			if (e.Data.GetDataPresent(System.Windows.Forms.DataFormats.FileDrop)) 
 			{
 				e.Effect = System.Windows.Forms.DragDropEffects.Copy;
 			} 
 			else 
 			{
-				e.Effect = System.Windows.Forms.DragDropEffects.All;
+				e.Effect = System.Windows.Forms.DragDropEffects.None;
 			}
 		}
 
