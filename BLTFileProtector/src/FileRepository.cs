@@ -132,19 +132,19 @@ namespace BLTFileProtector
 		public OperationStatus CanPerformOperation(Operation operationToBePerformed, RepositoryFile repositoryFile)
 		{
 			// Perform the synchronous check
-			OperationStatus operationStatus;
-			OperationStatus operationStatus2 = OperationStatus.Success;
+			OperationStatus encryptionStatus;
+			OperationStatus operationStatus = OperationStatus.Success;
 
-			bool fileinRepository;
+			bool fileExists;
 			bool fileEncrypted;
 
 			// Common Data
-			fileinRepository = System.IO.File.Exists(repositoryFile.OriginalFileFullName);
+			fileExists = System.IO.File.Exists(repositoryFile.OriginalFileFullName);
 			fileEncrypted = false;
 
-			if (fileinRepository)
+			if (fileExists)
 			{
-				fileEncrypted = Encryptor.IsFileEncrypted(repositoryFile.OriginalFileFullName, out operationStatus);
+				fileEncrypted = Encryptor.IsFileEncrypted(repositoryFile.OriginalFileFullName, out encryptionStatus);
 			}
 			switch (operationToBePerformed)
 			{
@@ -152,26 +152,26 @@ namespace BLTFileProtector
 				case Operation.Lock:
 					// BR  File must already exist
 					// BR  File cannot be encrypted. We do not overwrite.
-					if (!fileinRepository)
-						operationStatus2 = OperationStatus.FileNotFound;
+					if (!fileExists)
+						operationStatus = OperationStatus.FileNotFound;
 					else if (fileEncrypted)
-						operationStatus2 = OperationStatus.FileIsEncrypted;
+						operationStatus = OperationStatus.FileIsEncrypted;
 					break;
 				// ***********************************************
 				case Operation.Unlock:
 					// BR	File must already exist
 					// BR   File must be encrypted
-					if (!fileinRepository)
+					if (!fileExists)
 					{
 						if (this.IsFileInRepository(repositoryFile))
 						{
-							operationStatus2 = OperationStatus.FileIsInRepository;
+							operationStatus = OperationStatus.FileIsInRepository;
 						}
 						else
-							operationStatus2 = OperationStatus.FileNotFound;
+							operationStatus = OperationStatus.FileNotFound;
 					}
 					else if (!fileEncrypted)
-						operationStatus2 = OperationStatus.FileIsNotEncrypted;
+						operationStatus = OperationStatus.FileIsNotEncrypted;
 					break;
 				// ***********************************************
 				case Operation.Hide:
@@ -183,28 +183,28 @@ namespace BLTFileProtector
 					//Client side:  Hide is has to perform Encrypt first, so we just need to check if
 					//encrypted or not
 					if (this.IsFileOnRemoveableDisk(repositoryFile))
-						operationStatus2 = OperationStatus.CannotHideFileOnRemoveableMedia;
+						operationStatus = OperationStatus.CannotHideFileOnRemoveableMedia;
 					else if (this.IsFileInRepository(repositoryFile))
-						operationStatus2 = OperationStatus.FileIsInRepository;
-					else if (!fileinRepository)
-						operationStatus2 = OperationStatus.FileNotFound;
+						operationStatus = OperationStatus.FileIsInRepository;
+					else if (!fileExists)
+						operationStatus = OperationStatus.FileNotFound;
 					else if (fileEncrypted)
-						operationStatus2 = OperationStatus.FileIsEncrypted;
+						operationStatus = OperationStatus.FileIsEncrypted;
 					break;
 				// ***********************************************
 				case Operation.Show:
 					// BR	File must exist in Repository
 					// BR   Original File Path must NOT exist
 					if (!this.IsFileInRepository(repositoryFile))
-						operationStatus2 = OperationStatus.FileIsNotInRepository;
-					else if (fileinRepository)
-						operationStatus2 = OperationStatus.FileAlreadExists;
+						operationStatus = OperationStatus.FileIsNotInRepository;
+					else if (fileExists)
+						operationStatus = OperationStatus.FileAlreadExists;
 					break;
 				// ***********************************************
 				default:
 					break;
 			}
-			return operationStatus2;
+			return operationStatus;
 		}
 		private bool IsFileOnRemoveableDisk(RepositoryFile rf)
 		{
