@@ -217,8 +217,8 @@ namespace BLTFileProtector
 				//We want to read from the start counting our
 				//previously inserted header-flag length bytes
 				fsIn = new FileStream(fileToDecrypt, FileMode.Open);
-				Byte[] headerflag = new byte[26 + 12];
-				fsIn.Read(headerflag, 0, 26 + 12);
+				Byte[] headerflag = new byte[m_normalFlag.Length];
+				fsIn.Read(headerflag, 0, m_normalFlag.Length);
 
 				//create the crypto object
 				RijndaelManaged RMCrypto = new RijndaelManaged();
@@ -237,8 +237,8 @@ namespace BLTFileProtector
 
 
 				//first check for the normal file flag
-				byte[] normalFlagBytes = new byte[26 + 12];
-				cs.Read(normalFlagBytes, 0, 26 + 12);
+				byte[] normalFlagBytes = new byte[m_flagToEncrypt.Length];
+				cs.Read(normalFlagBytes, 0, m_flagToEncrypt.Length);
 				String checkFlag = Encoding.ASCII.GetString(normalFlagBytes);
 				if (checkFlag == m_flagToEncrypt)
 				{
@@ -364,9 +364,9 @@ namespace BLTFileProtector
 			{
 				FileInformation fi = DumpFileProperties(fileIn);
 				System.IO.File.SetAttributes(fileIn, System.IO.FileAttributes.Normal);
-				Byte[] normalFlagBytes = new byte[26 + 12];
+				Byte[] normalFlagBytes = new byte[m_normalFlag.Length];
 				FileStream fs = new FileStream(fileIn, FileMode.Open);
-				fs.Read(normalFlagBytes, 0, 26 + 12);
+				fs.Read(normalFlagBytes, 0, m_normalFlag.Length);
 				fs.Close();
 				System.IO.File.SetAttributes(fileIn, fi.FileAtts);
 				fileFlag = Encoding.ASCII.GetString(normalFlagBytes);
