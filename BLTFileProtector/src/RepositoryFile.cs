@@ -155,8 +155,7 @@ namespace BLTFileProtector
 			// Create unique file names
 			String guid;
 			String fileName;
-			Guid g = Guid.NewGuid();
-			guid = g.ToString();
+			guid = Guid.NewGuid().ToString();
 			fileName = this.m_repositoryPath + guid + ".MTF";
 			while (System.IO.File.Exists(fileName))
 			{
@@ -175,8 +174,7 @@ namespace BLTFileProtector
 		{
 			String guid;
 			String hiddenFileName;
-			Guid g = Guid.NewGuid();
-			guid = g.ToString();
+			guid = Guid.NewGuid().ToString();
 			hiddenFileName = this.m_repositoryFilePath + guid + ".AHF";
 			while (System.IO.File.Exists(hiddenFileName))
 			{
