@@ -1728,8 +1728,7 @@ namespace FileEncrypt
 				{
 					//User is logged in.  Pass operation to admin object.
 					
-                    BLTFileProtector.Operation op = operation;
-					switch (op)
+					switch (operation)
 					{
 						case Operation.Hide:
 							this.PerformHideFiles();
@@ -1774,8 +1773,7 @@ namespace FileEncrypt
 						{
 							//User has logged in.  pass operation to admin object.
 							
-                            BLTFileProtector.Operation op = operation;
-							switch (op)
+							switch (operation)
 							{
                                 case Operation.Hide:  
                                     this.PerformHideFiles();
@@ -1833,7 +1831,7 @@ namespace FileEncrypt
 				this.smoothProgressBar1.Maximum = repositoryFiles.Length ;
 				for (int i = 0; i < repositoryFiles.Length; i++)
 				{
-					RepositoryFile repositoryFile =(RepositoryFile) repositoryFiles[i];
+					RepositoryFile repositoryFile = repositoryFiles[i];
 					if (repositoryFile != null)
 					{
 						System.Windows.Forms.ListViewItem lvItem = this.CreateListViewItemFromRepositoryFile(repositoryFile);
