@@ -53,8 +53,8 @@ namespace FileEncrypt
 		private System.Windows.Forms.OpenFileDialog openFileDialog1;
 
 
-		private System.Windows.Forms.MenuItem menuShowOnContextMenu;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem mnuOptions;
+		private System.Windows.Forms.MenuItem mnuShowOnContextMenu;
 		private System.Windows.Forms.ColumnHeader Info;
 		private System.Windows.Forms.ColumnHeader Path;
 
@@ -210,8 +210,8 @@ namespace FileEncrypt
             this.menuItem7 = new System.Windows.Forms.MenuItem();
             this.menuItem8 = new System.Windows.Forms.MenuItem();
             this.menuItem9 = new System.Windows.Forms.MenuItem();
-            this.menuShowOnContextMenu = new System.Windows.Forms.MenuItem();
-            this.menuItem4 = new System.Windows.Forms.MenuItem();
+            this.mnuOptions = new System.Windows.Forms.MenuItem();
+            this.mnuShowOnContextMenu = new System.Windows.Forms.MenuItem();
             this.menuItem10 = new System.Windows.Forms.MenuItem();
             this.mnuLogOnAdmin = new System.Windows.Forms.MenuItem();
             this.mnuLogOffAdmin = new System.Windows.Forms.MenuItem();
@@ -429,7 +429,7 @@ namespace FileEncrypt
             this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuItem1,
             this.menuItem8,
-            this.menuShowOnContextMenu,
+            this.mnuOptions,
             this.menuItem10,
             this.menuItem3});
             // 
@@ -466,19 +466,19 @@ namespace FileEncrypt
             this.menuItem9.Text = "&Hidden Files";
             this.menuItem9.Click += new System.EventHandler(this.menuItem9_Click);
             // 
-            // menuShowOnContextMenu
+            // mnuOptions
             // 
-            this.menuShowOnContextMenu.Index = 2;
-            this.menuShowOnContextMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.menuItem4});
-            this.menuShowOnContextMenu.Text = "&Options";
+            this.mnuOptions.Index = 2;
+            this.mnuOptions.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+            this.mnuShowOnContextMenu});
+            this.mnuOptions.Text = "&Options";
             // 
-            // menuItem4
+            // mnuShowOnContextMenu
             // 
-            this.menuItem4.Checked = true;
-            this.menuItem4.Index = 0;
-            this.menuItem4.Text = "Show Advanced File Vault option on file/folder right-click menu";
-            this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+            this.mnuShowOnContextMenu.Checked = true;
+            this.mnuShowOnContextMenu.Index = 0;
+            this.mnuShowOnContextMenu.Text = "Show Advanced File Vault option on file/folder right-click menu";
+            this.mnuShowOnContextMenu.Click += new System.EventHandler(this.mnuShowOnContextMenu_Click);
             // 
             // menuItem10
             // 
@@ -494,20 +494,20 @@ namespace FileEncrypt
             // 
             this.mnuLogOnAdmin.Index = 0;
             this.mnuLogOnAdmin.Text = "Log On As Administrator";
-            this.mnuLogOnAdmin.Click += new System.EventHandler(this.menuItem11_Click);
+            this.mnuLogOnAdmin.Click += new System.EventHandler(this.mnuLogOnAdmin_Click);
             // 
             // mnuLogOffAdmin
             // 
             this.mnuLogOffAdmin.Enabled = false;
             this.mnuLogOffAdmin.Index = 1;
             this.mnuLogOffAdmin.Text = "Log Administrator Off";
-            this.mnuLogOffAdmin.Click += new System.EventHandler(this.menuItem12_Click);
+            this.mnuLogOffAdmin.Click += new System.EventHandler(this.mnuLogOffAdmin_Click);
             // 
             // mnuChangeAdminPassword
             // 
             this.mnuChangeAdminPassword.Index = 2;
             this.mnuChangeAdminPassword.Text = "Change Administrator Password";
-            this.mnuChangeAdminPassword.Click += new System.EventHandler(this.menuItem13_Click);
+            this.mnuChangeAdminPassword.Click += new System.EventHandler(this.mnuChangeAdminPassword_Click);
             // 
             // menuItem3
             // 
@@ -667,11 +667,11 @@ namespace FileEncrypt
 
 			if (SettingsUtil.IsContextMenuEnabled())
 			{
-				this.menuItem4.Checked = true;
+				this.mnuShowOnContextMenu.Checked = true;
 			}
 			else
 			{
-				this.menuItem4.Checked = false;
+				this.mnuShowOnContextMenu.Checked = false;
 			}
 
 			
@@ -1603,22 +1603,22 @@ namespace FileEncrypt
 
 		}
 
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void mnuShowOnContextMenu_Click(object sender, System.EventArgs e)
 		{
-			if (this.menuItem4.Checked)
+			if (this.mnuShowOnContextMenu.Checked)
 			{
 				string msg = "Are you sure you want to remove " + APPLICATION_NAME + " from the file/folder right click menu?";
 				System.Windows.Forms.DialogResult dr = System.Windows.Forms.MessageBox.Show(msg,APPLICATION_NAME,System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question, System.Windows.Forms.MessageBoxDefaultButton.Button2);
 				if (dr == System.Windows.Forms.DialogResult.Yes)
 				{
 					SettingsUtil.RemoveContextMenu();
-					this.menuItem4.Checked = false;
+					this.mnuShowOnContextMenu.Checked = false;
 				}
 			}
 			else
 			{
 				SettingsUtil.AddToContextMenu();
-				this.menuItem4.Checked = true;
+				this.mnuShowOnContextMenu.Checked = true;
 			}
 		}
 
@@ -1872,7 +1872,7 @@ namespace FileEncrypt
 		
 		}
 
-		private void menuItem11_Click(object sender, System.EventArgs e)
+		private void mnuLogOnAdmin_Click(object sender, System.EventArgs e)
 		{
 			this.ShowLogInScreen();
 		}
@@ -1901,7 +1901,7 @@ namespace FileEncrypt
 
         }
 
-        private void menuItem12_Click(object sender, System.EventArgs e)
+        private void mnuLogOffAdmin_Click(object sender, System.EventArgs e)
         {
             m_administrator.LogOff();
             this.DontUseAdminPasswordInUI();
@@ -1989,7 +1989,7 @@ namespace FileEncrypt
             this.txtPassword2.Text = "";
         }
 
-        private void menuItem13_Click(object sender, System.EventArgs e)
+        private void mnuChangeAdminPassword_Click(object sender, System.EventArgs e)
         {
             PerformAdminOperation(BLTFileProtector.Operation.ChangeAdminPassword);
         }
