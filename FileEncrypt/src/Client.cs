@@ -16,7 +16,7 @@ namespace FileEncrypt
 
 		}
 
-		private string CovertAsciiArrayToString(string[] asciiIn)
+		private string ConvertAsciiArrayToString(string[] asciiIn)
 		{
 			StringBuilder sb = new StringBuilder();
 			for(int i = 0; i < asciiIn.Length; i++)
@@ -41,9 +41,9 @@ namespace FileEncrypt
 			StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < tempData.Length; i++)
 			{
-				short junk = 18;
+				short codeOffset = 18;
 				short tempChar = Convert.ToInt16(tempData[i]);
-				tempChar = (short)(tempChar + junk);
+				tempChar = (short)(tempChar + codeOffset);
 				if (i > 0)
 					sb.Append("-");
 				sb.Append(tempChar.ToString());
@@ -74,7 +74,7 @@ namespace FileEncrypt
 		public string DecodeEncodedString(string codedName)
 		{
 			string[] tempStringArray = SplitCodedString(codedName);
-			return CovertAsciiArrayToString(tempStringArray);
+			return ConvertAsciiArrayToString(tempStringArray);
 		}
 
 	}
